@@ -13,7 +13,7 @@ class Program
         Console.WriteLine("<== V.Dream Updater - NORVOTIX™ ==>");
         Console.ResetColor();
 
-        string host = "https://resources.norvotix.example";
+        string host = Environment.GetEnvironmentVariable("VDREAM_UPDATE_HOST") ?? "https://resources.norvotix.example";
         string urlVersion = host + "/check-version/vdream-latest";
         string dirVdream = AppContext.BaseDirectory;
         string vdreamExe = Path.Combine(dirVdream, "vdream.exe");
