@@ -14,7 +14,7 @@ using Xunit;
 
 public class ActualizadorTests
 {
-    private static readonly string Raiz = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+    internal static readonly string Raiz = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
 
     private static Process Iniciar(string archivo, string argumentos, string temporal, string host = null)
     {

@@ -15,7 +15,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
 namespace vdream
@@ -286,6 +288,16 @@ namespace vdream
             // CreateDirectory does nothing when the folder already exists.
             Directory.CreateDirectory("saves");
             Directory.CreateDirectory("covers");
+        }
+        /// <summary>
+        /// Runs on Loaded. The wait cursor stays until AbrirPrincipal clears it when the bar is full.
+        /// </summary>
+        private void AnimacionArranque(object sender, RoutedEventArgs e)
+        {
+            Mouse.OverrideCursor = Cursors.Wait;
+            var animacion = new DoubleAnimation(0, 100, TimeSpan.FromSeconds(2));
+            animacion.Completed += AbrirPrincipal;
+            BarraProgreso.BeginAnimation(ProgressBar.ValueProperty, animacion);
         }
         private void AbrirPrincipal(object s, EventArgs args)
         {
