@@ -146,7 +146,7 @@ namespace vdream
         /// key, or null if there is no such line or it has no '='. The key is matched as a prefix,
         /// ignoring case and leading spaces.
         /// </summary>
-        private string LeerValorConfig(string clave, string[] lineas)
+        internal static string LeerValorConfig(string clave, string[] lineas)
         {
             string linea = lineas.FirstOrDefault(l => l.TrimStart().StartsWith(clave, StringComparison.OrdinalIgnoreCase));
             if (linea == null)

@@ -6,7 +6,6 @@
  */
 using System;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 
@@ -28,19 +27,13 @@ namespace vdream
         }
 
         /// <summary>
-        /// Empties the list, then fills it with the file names of the first CarpetaJuego line's
-        /// folder, quotes stripped. No file, no line or a missing folder leaves the list empty.
+        /// Empties the list, then fills it with the file names of the CarpetaJuego folder, read as
+        /// Ajustes reads it. No file, no line or a missing folder leaves the list empty.
         /// </summary>
         public void RefrescarJuegosDesdeConfig()
         {
             ListaJuegos.Items.Clear();
-            if (!File.Exists(rutaConfig))
-                return;
-            string linea = File.ReadAllLines(rutaConfig)
-                               .FirstOrDefault(l => l.TrimStart().StartsWith("CarpetaJuego=", StringComparison.OrdinalIgnoreCase));
-            if (linea == null)
-                return;
-            string carpeta = linea.Split('=', 2)[1].Trim().Trim('"');
+            string carpeta = File.Exists(rutaConfig) ? Ajustes.LeerValorConfig("CarpetaJuego", File.ReadAllLines(rutaConfig)) : null;
             if (string.IsNullOrWhiteSpace(carpeta) || !Directory.Exists(carpeta))
                 return;
             foreach (string juego in Directory.GetFiles(carpeta))
@@ -52,11 +45,9 @@ namespace vdream
         /// </summary>
         private void Principal_Loaded(object sender, RoutedEventArgs e)
         {
-            string avisarSonidoLinea = File.Exists(rutaConfig)
-                ? File.ReadAllLines(rutaConfig).FirstOrDefault(l => l.TrimStart().StartsWith("AVISARSONIDO=", StringComparison.OrdinalIgnoreCase))
-                : null;
-            if (avisarSonidoLinea != null)
-                Ajustes.avisarSonido = avisarSonidoLinea.Split('=', 2)[1].Trim().Equals("TRUE", StringComparison.OrdinalIgnoreCase);
+            string avisar = File.Exists(rutaConfig) ? Ajustes.LeerValorConfig("AVISARSONIDO=", File.ReadAllLines(rutaConfig)) : null;
+            if (avisar != null)
+                Ajustes.avisarSonido = avisar.Equals("TRUE", StringComparison.OrdinalIgnoreCase);
 
             if (Ajustes.avisarSonido && waveOutGetNumDevs() == 0)
                 new FaltaAudio { Owner = this }.Show();
