@@ -117,12 +117,11 @@ namespace vdream
 
         /// <summary>
         /// Builds the window for the given main window. The config paths must be set before
-        /// CargarConfigRutas runs, since it reads rutaConfig.
+        /// DataContext, whose binding reads VelocidadPorcentaje, and before CargarConfigRutas runs.
         /// </summary>
         public Ajustes(Principal principalRef)
         {
             InitializeComponent();
-            this.DataContext = this; // Para enlazar la propiedad VelocidadPorcentaje
             this.Loaded += Ajustes_Loaded;
 
             // Ajustar la posición del thumb del slider
@@ -136,6 +135,7 @@ namespace vdream
             principal = principalRef;
             rutaConfig = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "vdream.config");
             rutaConfigCore = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "vdream_core.config");
+            this.DataContext = this; // Para enlazar la propiedad VelocidadPorcentaje
             CargarConfigRutas();
             // The emulation panel is the one visible at startup, so its button starts highlighted.
             ResaltarSeccion("Emulacion");
@@ -451,11 +451,11 @@ namespace vdream
                 var lVideo = cl.FirstOrDefault(l => l.TrimStart().StartsWith("VIDEO=", System.StringComparison.OrdinalIgnoreCase));
                 // Skips the 6 characters of "VIDEO=", so VIDEO=SCREENFILTER_LINEAR yields
                 // SCREENFILTER_LINEAR.
-                if (lVideo != null) modoVideo = lVideo.Substring(6).Trim();
+                if (lVideo != null) modoVideo = lVideo.TrimStart().Substring(6).Trim();
                 var lIntro = cl.FirstOrDefault(l => l.TrimStart().StartsWith("SKIPINTRO=", System.StringComparison.OrdinalIgnoreCase));
                 // Skips the 10 characters of "SKIPINTRO="; only TRUE in any letter case counts as
                 // skipping, and any other value turns it off.
-                if (lIntro != null) skipIntro = lIntro.Substring(10).Trim().Equals("TRUE", System.StringComparison.OrdinalIgnoreCase);
+                if (lIntro != null) skipIntro = lIntro.TrimStart().Substring(10).Trim().Equals("TRUE", System.StringComparison.OrdinalIgnoreCase);
             }
             // Combo modo vídeo
             foreach (System.Windows.Controls.ComboBoxItem item in ComboModoVideo.Items)
@@ -479,7 +479,7 @@ namespace vdream
                 // static flag keeps its current value.
                 string avisarSonidoLinea = System.IO.File.ReadAllLines(rutaConfig)
                                    .FirstOrDefault(l => l.TrimStart().StartsWith("AVISARSONIDO=", StringComparison.OrdinalIgnoreCase));
-                if (avisarSonidoLinea != null) avisarSonido = avisarSonidoLinea.Substring(13).Trim().Equals("TRUE", StringComparison.OrdinalIgnoreCase);
+                if (avisarSonidoLinea != null) avisarSonido = avisarSonidoLinea.TrimStart().Substring(13).Trim().Equals("TRUE", StringComparison.OrdinalIgnoreCase);
             }
             // Setting the box to true raises the Checked handler, which writes the line back into
             // vdream.config.

@@ -25,12 +25,12 @@ namespace vdream
     public partial class Arranque : Window
     {
         /// <summary>
-        /// The relative path is resolved against the process's current directory, unlike Bios,
-        /// which builds its path from the application base directory.
+        /// The path is built from the application base directory, like Bios, so it does not
+        /// depend on the process's current directory.
         /// </summary>
         private void IdiomaArranque()
         {
-            string configPath = "vdream.config";
+            string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vdream.config");
             // Stays EN until a valid tag or the detected system language replaces it.
             string langTag = "EN";
 
@@ -119,7 +119,7 @@ namespace vdream
         /// </summary>
         public static void InicializarConfigCore()
         {
-            string configPath = "vdream_core.config";
+            string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vdream_core.config");
 
             // Keys match in any case, so "video=" is read as VIDEO, but values are compared
             // case-sensitively, so "SKIPINTRO=true" is reset to FALSE.
@@ -217,7 +217,7 @@ namespace vdream
         /// </summary>
         public static void InicializarConfig()
         {
-            string configPath = "vdream.config";
+            string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vdream.config");
 
             var valoresDefecto = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             {

@@ -13,7 +13,7 @@ namespace vdream
 {
     public partial class Idioma : Window
     {
-        private readonly string configPath = "vdream.config";
+        private readonly string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vdream.config");
 
 
         public Idioma()
