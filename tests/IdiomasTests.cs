@@ -1,7 +1,7 @@
 /*
  * IdiomaArranque loads one language file, and the windows read their texts from it by key. Every
- * key that 001_vdream/src reads through Resources["..."] must be in each of the three files, and
- * VelocidadActual must take the percent and the VelocidadPred suffix.
+ * key that the code in vdream/ reads through Resources["..."] must be in each of the three files,
+ * and VelocidadActual must take the percent and the VelocidadPred suffix.
  */
 using System.IO;
 using System.Linq;
@@ -17,7 +17,7 @@ public class IdiomasTests
     [InlineData("fr.xaml")]
     public void ElArchivoDeIdiomaTieneCadaClaveLeida(string archivo)
     {
-        string src = Path.Combine(ActualizadorTests.Raiz, "001_vdream", "src");
+        string src = Path.Combine(ActualizadorTests.Raiz, "vdream");
         var leidas = Directory.GetFiles(src, "*.cs")
             .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"Resources\[""(\w+)""\]"))
             .Select(m => m.Groups[1].Value)
