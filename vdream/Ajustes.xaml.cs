@@ -29,7 +29,7 @@ namespace vdream
         /// yet. Because it is static, a later window reuses the stored value instead of reading the
         /// file again.
         /// </summary>
-        public static float velocidadEmulacion = 0; // a rellenar en la propiedad velocidadPorcentaje al hacer get o set
+        public static float velocidadEmulacion = 0; // a rellenar en la propiedad VelocidadPorcentaje al hacer get o set
 
         /// <summary>
         /// Bound two-way to SliderVelocidad through DataContext, so reads supply the slider's
@@ -524,14 +524,12 @@ namespace vdream
             System.IO.File.WriteAllLines(rutaConfigCore, lineas);
         }
         /// <summary>
-        /// Sets SKIPINTRO=FALSE in the core file. The local path is built the same way as the field
-        /// and so names the same file.
+        /// Sets SKIPINTRO=FALSE in the core file.
         /// </summary>
         private void CheckBoxIntro_Unchecked(object sender, RoutedEventArgs e)
         {
             if (TextoExplicacionIntro != null)
                 TextoExplicacionIntro.Text = Application.Current.Resources["DescNoOmitirIntro"] as string;
-            string rutaConfigCore = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "vdream_core.config");
             var lineasCore = System.IO.File.Exists(rutaConfigCore) ? System.IO.File.ReadAllLines(rutaConfigCore).ToList() : new System.Collections.Generic.List<string>();
             int idxCore = lineasCore.FindIndex(l => l.TrimStart().StartsWith("SKIPINTRO=", System.StringComparison.OrdinalIgnoreCase));
             string lineaNuevaCore = "SKIPINTRO=FALSE";
