@@ -82,16 +82,16 @@ class Program
 
             string tempDir = Path.Combine(Path.GetTempPath(), "NORVOTIX", "vdream", "updater");
             Directory.CreateDirectory(tempDir);
-            string rutaInstalacion = Path.Combine(tempDir, "vdream-installer.exe");
+            string rutaInstalador = Path.Combine(tempDir, "vdream-installer.exe");
 
             try
             {
-                if (File.Exists(rutaInstalacion)) File.Delete(rutaInstalacion);
+                if (File.Exists(rutaInstalador)) File.Delete(rutaInstalador);
                 using var response = await cliente.GetAsync(urlDownload);
                 response.EnsureSuccessStatusCode();
-                using var fs = File.Create(rutaInstalacion);
+                using var fs = File.Create(rutaInstalador);
                 await response.Content.CopyToAsync(fs);
-                long fileSize = new FileInfo(rutaInstalacion).Length;
+                long fileSize = new FileInfo(rutaInstalador).Length;
                 if (fileSize < 102400)
                 {
                     throw new Exception("Downloaded file is too small. Check server URL.");
@@ -113,7 +113,7 @@ class Program
                 string installDir = "/DIR=\"" + dirVdream + "\"";
                 ProcessStartInfo psi = new ProcessStartInfo
                 {
-                    FileName = rutaInstalacion,
+                    FileName = rutaInstalador,
                     Arguments = "/VERYSILENT /SUPPRESSMSGBOXES /NORESTART /SP- " + installDir,
                     UseShellExecute = true,
                     Verb = "runas"
